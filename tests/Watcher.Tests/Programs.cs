@@ -1,0 +1,31 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace Watcher.Tests
+{
+    static class Programs
+    {
+        // The tests run from tests/Watcher.Tests/bin/<Configuration>/net48/.
+        static readonly DirectoryInfo Bin = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+        public static readonly string Root = Bin.Parent.Parent.Parent.Parent.Parent.FullName;
+
+        public static string Exe(string project)
+        {
+            return Path.Combine(Root, "src", project, "bin", Bin.Parent.Name, "net48", project + ".exe");
+        }
+
+        public static Process Start(string file, string arguments, string workingDirectory = null)
+        {
+            var info = new ProcessStartInfo(file, arguments)
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                WorkingDirectory = workingDirectory ?? Root,
+            };
+            info.EnvironmentVariables["MONO_IOMAP"] = "all";
+            return Process.Start(info);
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Xunit;
+
+namespace Watcher.Tests
+{
+    public class WatcherTests
+    {
+        [Fact]
+        public void GreetsOnceAt104710AndEndsOnEnter()
+        {
+            var watcher = Programs.Start("faketime", $"\"{DateTime.Now:yyyy-MM-dd} 10:47:08\" mono \"{Programs.Exe("Watcher")}\"");
+            Thread.Sleep(6000);
+            watcher.StandardInput.WriteLine();
+            Assert.True(watcher.WaitForExit(10000));
+            Assert.Single(Regex.Matches(watcher.StandardOutput.ReadToEnd(), "Hello World!!!"));
+        }
+    }
+}
