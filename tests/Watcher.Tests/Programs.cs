@@ -15,17 +15,18 @@ namespace Watcher.Tests
             return Path.Combine(Root, "src", project, "bin", Bin.Parent.Name, "net48", project + ".exe");
         }
 
-        public static Process Start(string file, string arguments, string workingDirectory = null)
+        /// <summary>Starts a program as the README does, under Mono with MONO_IOMAP=all.</summary>
+        public static ProcessStartInfo Info(string file, string arguments, string workingDirectory)
         {
             var info = new ProcessStartInfo(file, arguments)
             {
                 UseShellExecute = false,
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
-                WorkingDirectory = workingDirectory ?? Root,
+                WorkingDirectory = workingDirectory,
             };
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
-            return Process.Start(info);
+            return info;
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
@@ -10,7 +11,7 @@ namespace Watcher.Tests
         [Fact]
         public void GreetsOnceAt104710AndEndsOnEnter()
         {
-            var watcher = Programs.Start("faketime", $"\"{DateTime.Now:yyyy-MM-dd} 10:47:08\" mono \"{Programs.Exe("Watcher")}\"");
+            var watcher = Process.Start(Programs.Info("faketime", $"\"{DateTime.Now:yyyy-MM-dd} 10:47:08\" mono \"{Programs.Exe("Watcher")}\"", Programs.Root));
             Thread.Sleep(6000);
             watcher.StandardInput.WriteLine();
             Assert.True(watcher.WaitForExit(10000));
