@@ -1,5 +1,3 @@
-using Core_SK;
-using DPG;
 using RimWorld;
 using SK;
 using System;
@@ -7,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Verse;
-using Verse.AI;
 
 namespace Watcher.Events
 {
