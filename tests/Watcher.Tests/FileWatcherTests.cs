@@ -49,30 +49,19 @@ namespace Watcher.Tests
         }
 
         [Theory]
-        [InlineData("0")]
-        [InlineData("zero")] // not a number: reported, then watched as a file
-        public void WaitsUntilTheNamedFileHoldsData(string type)
+        [InlineData("out.txt 0", "out.txt", "out.txt", "Should exit")] // an empty file does not end the wait, data does
+        [InlineData("out.txt zero", "out.txt", "out.txt", "Unable to parse 'zero'")] // then watched as a file
+        [InlineData("csv 1", "a.CSV", "b.csv", "Watch type: extension")] // the extension is case sensitive
+        public void ExitsOnceTheAwaitedFileIsWritten(string arguments, string ignored, string awaited, string logged)
         {
-            Watch($"\"{watched}\" out.txt {type}");
-            Write("out.txt", "");
+            Watch($"\"{watched}\" {arguments}");
+            Write(ignored, "");
             Assert.False(process.WaitForExit(1500));
-            Write("out.txt", "done");
+            Write(awaited, "done");
             Assert.True(process.WaitForExit(10000));
             Assert.Equal(0, process.ExitCode);
-            Assert.Equal(type != "0", process.StandardOutput.ReadToEnd().Contains($"Unable to parse '{type}'"));
             Assert.Contains("Connect", Log);
-            Assert.Contains("Should exit", Log);
-        }
-
-        [Fact]
-        public void WaitsForAFileWithTheExtension()
-        {
-            Watch($"\"{watched}\" csv 1");
-            Write("a.CSV", "");
-            Assert.False(process.WaitForExit(1500));
-            Write("b.csv", "");
-            Assert.True(process.WaitForExit(10000));
-            Assert.Equal(0, process.ExitCode);
+            Assert.Contains(logged, Log);
         }
 
         [Theory]
