@@ -58,7 +58,7 @@ namespace Verse
     {
         public int AsInt;
 
-        public static Rot4 Random => new Rot4 { AsInt = Rand.Next(4) };
+        public static Rot4 Random => new Rot4 { AsInt = Rand.Next(0, 4) };
     }
 
     public struct IntRange
@@ -221,8 +221,6 @@ namespace Verse
     {
         private static readonly Random random = new Random();
 
-        public static int Next(int max) => random.Next(max);
-
         public static int Next(int min, int max) => random.Next(min, max);
     }
 
@@ -233,7 +231,7 @@ namespace Verse
         public static T RandomElement<T>(this IEnumerable<T> source)
         {
             List<T> list = source.ToList();
-            return list[Rand.Next(list.Count)];
+            return list[Rand.Next(0, list.Count)];
         }
     }
 }
