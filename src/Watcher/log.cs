@@ -121,7 +121,7 @@ namespace watcher
 			public static String logFileNameOrExt = "";
 			public static int watchType = (int)(WATCHTYPE.file);
 			public static Logger logger = null;
-			public static bool keepRunning = true;
+			public static volatile bool keepRunning = true;
 		};
 
 		static void Main(string[] args)
@@ -172,8 +172,7 @@ namespace watcher
 
 
 				// When args[2] is not a number, watchType keeps its default of file (0) and
-				// watching goes on. A number other than 0 or 1 matches neither branch of
-				// OnChanged, so nothing ever ends the wait.
+				// watching goes on. A number other than 0 or 1 ends the program.
 				if (args[2].Length > 0)
 				{ 
 					
@@ -191,6 +190,13 @@ namespace watcher
 				{
 					Console.WriteLine("Provide an arg for type (file or ext) to watch'");
 					globalVar.logger.LogMessage(@"Provide an arg for  type (file or ext) to watch");
+					globalVar.logger.LoggerDisconnect();
+					return;
+				}
+				if (!Enum.IsDefined(typeof(WATCHTYPE), globalVar.watchType))
+				{
+					Console.WriteLine("Provide a type to watch: file(0) or Ext(1)");
+					globalVar.logger.LogMessage(@"Provide a type to watch: file(0) or Ext(1)");
 					globalVar.logger.LoggerDisconnect();
 					return;
 				}
@@ -221,10 +227,11 @@ namespace watcher
 				// Begin watching.
 				watcher.EnableRaisingEvents = true;
 
-				// Wait until the watched file appears.
+				// Wait until the watched file appears; the handler ends the wait and Main disconnects.
 				do
 				{
 				} while (globalVar.keepRunning);
+				watcher.EnableRaisingEvents = false;
 
 			}
 			catch (IOException e)
@@ -260,8 +267,6 @@ namespace watcher
 						{
 							globalVar.logger.LogMessage("Should exit");
 							globalVar.keepRunning = false;
-							Environment.Exit(0);
-							
 						}
 					}
 					else
@@ -282,7 +287,7 @@ namespace watcher
 				// Created one, so a file already present that gets modified also ends the wait.
 				if (extension == "."+globalVar.logFileNameOrExt)
 				{
-					Environment.Exit(0);
+					globalVar.keepRunning = false;
 				}
 			}
 		}

@@ -62,6 +62,7 @@ namespace Watcher.Tests
             Assert.Equal(0, process.ExitCode);
             Assert.Contains("Connect", Log);
             Assert.Contains(logged, Log);
+            Assert.Contains("disconnected", Log); // the native Disconnect runs before the exit
         }
 
         [Theory]
@@ -69,6 +70,7 @@ namespace Watcher.Tests
         [InlineData("/no/such/folder out.txt 0", "Directory entered is not a valid directory", true)]
         [InlineData("{0} \"\" 0", "for file or ext to watch", true)]
         [InlineData("{0} out.txt \"\"", "type (file or ext) to watch", true)]
+        [InlineData("{0} out.txt 2", "file(0) or Ext(1)", true)]
         public void EndsOnBadArguments(string arguments, string message, bool disconnects)
         {
             process = Process.Start(Info(string.Format(arguments, $"\"{watched}\"")));
