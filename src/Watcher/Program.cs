@@ -15,11 +15,10 @@ namespace Watcher
                 
                     // The greeting is printed on a new thread each time, so the WMI event callback
                     // returns without waiting on console output.
-                    Thread thread_send = new Thread(() => thread_schedule());
-                    thread_send.Start();
+                    new Thread(PrintGreeting).Start();
                     }
 
-             public   void thread_schedule()
+             public   void PrintGreeting()
     {
         System.Console.WriteLine("Hello World!!!");
     }
@@ -30,9 +29,8 @@ namespace Watcher
         static void Main(string[] args)
         {
 
-            ManagementEventWatcher watcher = null;
             EventReceiver receiver = new EventReceiver();
-            watcher = GetWatcher(new EventArrivedEventHandler(receiver.OnEventArrived));
+            ManagementEventWatcher watcher = GetWatcher(receiver.OnEventArrived);
             watcher.Start();
             // Main blocks here; the watcher keeps delivering events until Enter is pressed.
             Console.ReadLine();
@@ -45,7 +43,7 @@ namespace Watcher
             // reads 10:47:10, so once per day.
             var wqlEventQuery = new WqlEventQuery("__InstanceModificationEvent", new TimeSpan(0, 0, 1), "TargetInstance isa 'Win32_LocalTime' AND TargetInstance.Hour=10 AND TargetInstance.Minute=47 AND TargetInstance.Second=10");
             ManagementEventWatcher watcher = new ManagementEventWatcher(wqlEventQuery);
-            watcher.EventArrived += new EventArrivedEventHandler(handler);
+            watcher.EventArrived += handler;
             return watcher;
         }
     }
