@@ -131,7 +131,6 @@ namespace watcher
 			// too.
 			globalVar.logger = new Logger();
 			globalVar.logger.LoggerConnect();
-			String dateTime = DateTime.Now.ToString("yy_MM_dd_h_mm_ss");
 
 			if (args.Length != 3)
 			{
@@ -280,7 +279,7 @@ namespace watcher
 			if (globalVar.watchType == (int)(WATCHTYPE.extension))
 			{
 				globalVar.logger.LogMessage("Watch type: extension");
-				string extension = (System.IO.Path.GetExtension(e.Name));
+				string extension = Path.GetExtension(e.Name);
 				
 				// The extension is given without the dot, so for "log" a file named a.log matches
 				// while A.LOG does not. The match can come from a Changed event as well as a
