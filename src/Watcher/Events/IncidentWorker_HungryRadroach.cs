@@ -50,11 +50,11 @@ namespace Watcher.Events
             if (!dictionary.EnumerableNullOrEmpty() && dictionary.Count() > 0)
             {
                 KeyValuePair<IntVec3, string> randomElement = dictionary.RandomElement();
-                string value = randomElement.Value;
-                IntVec3 key = randomElement.Key;
-                Log.Message($"Selected: location: {key} with foodtype: {value}");
+                string foodType = randomElement.Value;
+                IntVec3 spot = randomElement.Key;
+                Log.Message($"Selected: location: {spot} with foodtype: {foodType}");
                 PawnKindDef animalKind;
-                if (!value.Equals("food"))
+                if (!foodType.Equals("food"))
                 {
                     animalKind = PawnKindDefOfLocal.GlowingRadroach;
                 }
@@ -63,22 +63,22 @@ namespace Watcher.Events
                     animalKind = PawnKindDefOfLocal.GlowingRadroach;
                 }
                 // A cell with no room keeps 1, which doubles to 2 and spawns two roaches.
-                float num = 1f;
-                Room room = key.GetRoom(map);
+                float cleanliness = 1f;
+                Room room = spot.GetRoom(map);
                 if (room != null)
                 {
-                    num = room.GetStat(RoomStatDefOf.Cleanliness);
+                    cleanliness = room.GetStat(RoomStatDefOf.Cleanliness);
                 }
                 // Cleanliness is at most -1 in a dirty room, so a room at -3.2 gives 6.4, which
                 // rounds to 6 roaches.
-                float amount = Mathf.Abs(num) * 2;
+                float amount = Mathf.Abs(cleanliness) * 2;
                 List<Pawn> list = GenerateAnimals(animalKind, amount);
                 for (int i = 0; i < list.Count; i++)
                 {
                     Pawn pawn = list[i];
                     // Each roach gets its own random walkable cell within 4 cells of the chosen
                     // spot, so the pack spreads out.
-                    IntVec3 loc = CellFinder.RandomClosewalkCellNear(key, map, 4);
+                    IntVec3 loc = CellFinder.RandomClosewalkCellNear(spot, map, 4);
                     GenSpawn.Spawn(pawn, loc, map, Rot4.Random);
                     if (pawn.needs.food != null)
                     {
@@ -106,47 +106,47 @@ namespace Watcher.Events
             //search for rooms with unclean level
             foreach (KeyValuePair<Room, float> item in dirtyRooms)
             {
-                Room key = item.Key;
+                Room room = item.Key;
                 // Rooms at or below -10 degrees are skipped, so a dirty but freezing room never
                 // supplies a spawn spot.
-                if (key == null || key.Temperature <= minTemperature)
+                if (room == null || room.Temperature <= minTemperature)
                 {
                     continue;
                 }
 
                 //moved through the cells of the room
-                foreach (IntVec3 cell in key.Cells)
+                foreach (IntVec3 cell in room.Cells)
                 {
                     //food search
-                    IEnumerable<IntVec3> enumerable = from i in cell.GetThingList(map)
+                    IEnumerable<IntVec3> foodPositions = from i in cell.GetThingList(map)
                                                       where i.def.isFood()
                                                       select i.Position;
-                    if (!enumerable.EnumerableNullOrEmpty())
+                    if (!foodPositions.EnumerableNullOrEmpty())
                     {
-                        foreach (IntVec3 item2 in enumerable)
+                        foreach (IntVec3 position in foodPositions)
                         {
-                            if (!dictionary.ContainsKey(item2))
+                            if (!dictionary.ContainsKey(position))
                             {
-                                dictionary.Add(item2, "food");
+                                dictionary.Add(position, "food");
                             }
                         }
                     }
 
-                    IEnumerable<IntVec3> enumerable2 = from i in cell.GetThingList(map)
+                    IEnumerable<IntVec3> rottablePositions = from i in cell.GetThingList(map)
                                                        where i.def.isRottable()
                                                        select i.Position;
-                    if (enumerable2.EnumerableNullOrEmpty())
+                    if (rottablePositions.EnumerableNullOrEmpty())
                     {
                         continue;
                     }
 
-                    foreach (IntVec3 item3 in enumerable2)
+                    foreach (IntVec3 position in rottablePositions)
                     {
                         // A cell already tagged as food keeps that tag; a thing that is both food
                         // and rottable is listed as food.
-                        if (!dictionary.ContainsKey(item3))
+                        if (!dictionary.ContainsKey(position))
                         {
-                            dictionary.Add(item3, "rottable");
+                            dictionary.Add(position, "rottable");
                         }
                     }
                 }
@@ -161,10 +161,10 @@ namespace Watcher.Events
             {
                 // Only cells inside the home area are scanned, so dirt outside the colony never
                 // triggers the event.
-                IEnumerable<IntVec3> enumerable = map.AllCells.Where((IntVec3 m) => m.InBounds(map) && map.areaManager.Home[m]);
-                if (!enumerable.EnumerableNullOrEmpty())
+                IEnumerable<IntVec3> homeCells = map.AllCells.Where((IntVec3 m) => m.InBounds(map) && map.areaManager.Home[m]);
+                if (!homeCells.EnumerableNullOrEmpty())
                 {
-                    foreach (IntVec3 item in enumerable)
+                    foreach (IntVec3 item in homeCells)
                     {
                         Room room = item.GetRoom(map);
                         // A room spans many home cells, so it is measured once and later cells of
@@ -189,9 +189,9 @@ namespace Watcher.Events
         {
             // Count is at least 1 and at most a cap drawn fresh each call from 8 to 12, so a very
             // dirty room at -9 (18) still yields 8 to 12.
-            int num = Mathf.Clamp(Mathf.RoundToInt(amount), 1, maxPawnCount.RandomInRange);
+            int count = Mathf.Clamp(Mathf.RoundToInt(amount), 1, maxPawnCount.RandomInRange);
             List<Pawn> list = new List<Pawn>();
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < count; i++)
             {
                 PawnGenerationRequest request = new PawnGenerationRequest(animalKind);
                 list.Add(PawnGenerator.GeneratePawn(request));
